@@ -1,7 +1,6 @@
 namespace KEd3perfBD.ServiceReference {
     
     
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://kactus", ConfigurationName="ServiceReference.IKEd3perfWCF", SessionMode=System.ServiceModel.SessionMode.Required)]
     public interface IKEd3perfWCF {

@@ -1,0 +1,17 @@
+// Stand-in for IAppServer of the COM client's data-access library, which no registry serves:
+// written from its implementer, KEd3perf, with the seven AS_* members as it declares them.
+using System;
+
+namespace Midas
+{
+    public interface IAppServer
+    {
+        Object AS_ApplyUpdates(string ProviderName, Object Delta, Int32 MaxErrors, out Int32 ErrorCount, ref Object OwnerData);
+        Object AS_GetRecords(string ProviderName, Int32 Count, out Int32 RecsOut, Int32 Options, string CommandText, ref Object Params, ref Object OwnerData);
+        Object AS_DataRequest(string ProviderName, Object Data);
+        Object AS_GetProviderNames();
+        Object AS_GetParams(string ProviderName, ref Object OwnerData);
+        Object AS_RowRequest(string ProviderName, Object Row, Int32 RequestType, ref Object OwnerData);
+        void AS_Execute(string ProviderName, string CommandText, ref Object Params, ref Object OwnerData);
+    }
+}
