@@ -7,17 +7,17 @@ namespace KEd3perfBD.Tests
 {
     /// <summary>
     /// Un test por trabajo de KEd3perf, llamado como lo hace el cliente COM, contra el servidor de
-    /// stubs/AppServer. Los tests de una clase no corren en paralelo, asi que los que reinician su
-    /// propio servidor no se cruzan con los que comparten el de la clase.
+    /// stubs/AppServer. Cada test tiene su propio proceso de servidor: bajo Mono, una conexion que
+    /// llega mientras otra sesion se cierra puede quedar sin respuesta.
     /// </summary>
-    public class KEd3perfTests : IClassFixture<ServidorPrueba>
+    public class KEd3perfTests : IDisposable
     {
         const string Inactividad = "El tiempo de inactividad ha sido superado";
-        readonly ServidorPrueba servidor;
+        readonly ServidorPrueba servidor = new ServidorPrueba();
 
-        public KEd3perfTests(ServidorPrueba servidor)
+        public void Dispose()
         {
-            this.servidor = servidor;
+            servidor.Dispose();
         }
 
         static KEd3perf Conectar(ServidorPrueba s)
@@ -65,14 +65,13 @@ namespace KEd3perfBD.Tests
         [Fact]
         public void ProgramLoginConServidorCaidoDevuelveCeroYElTextoDelTransporte()
         {
-            using (ServidorPrueba propio = new ServidorPrueba())
             using (KEd3perf kd = new KEd3perf())
             {
-                kd.Set_Appserver("localhost", propio.Puerto);
+                kd.Set_Appserver("localhost", servidor.Puerto);
                 object datos;
                 string error;
                 Assert.Equal(1, kd.ProgramLogin(new object[] { "", "" }, out datos, out error));
-                propio.Detener();
+                servidor.Detener();
                 Assert.Equal(0, kd.ProgramLogin(new object[] { "ana", "clave" }, out datos, out error));
                 Assert.Equal(0, datos);
                 Assert.False(string.IsNullOrEmpty(error));
@@ -175,21 +174,20 @@ namespace KEd3perfBD.Tests
         [Fact]
         public void ReconectaYRepiteElLoginSoloEnLasLlamadasQueReintentan()
         {
-            using (ServidorPrueba propio = new ServidorPrueba())
-            using (KEd3perf kd = Conectar(propio))
+            using (KEd3perf kd = Conectar(servidor))
             {
                 object filas, dueno = null, parametros = DBNull.Value;
                 string error;
                 int leidos;
-                propio.Reiniciar();
+                servidor.Reiniciar();
                 Assert.Equal(0, kd.EjecutarSQL(new object[] { "SELECT 1" }, out filas, out error));
                 Assert.Equal("ana", ((object[])filas)[0]);
 
-                propio.Reiniciar();
+                servidor.Reiniciar();
                 Assert.Equal("", Texto(kd.AS_GetRecords("RECONEXION", -1, out leidos, 0, null, ref parametros, ref dueno)));
                 Assert.Equal(0, leidos);
 
-                propio.Reiniciar();
+                servidor.Reiniciar();
                 Assert.Contains(Inactividad, Assert.Throws<COMException>(() => kd.BuscarFechaServidor()).Message);
             }
         }
