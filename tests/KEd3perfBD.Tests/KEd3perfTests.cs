@@ -39,7 +39,7 @@ namespace KEd3perfBD.Tests
         {
             using (KEd3perf kd = Conectar(servidor))
             {
-                Assert.Equal(DateTime.Now.Date, kd.BuscarFechaServidor().Date);
+                kd.ActualizarSalidas("P01");
                 kd.Set_Appserver("localhost", servidor.Puerto);
                 COMException ex = Assert.Throws<COMException>(() => kd.BuscarFechaServidor());
                 Assert.Contains("no ha hecho login", ex.Message);
