@@ -47,7 +47,7 @@ namespace KEd3perfBD.Tests
         }
 
         [Fact]
-        public void ProgramLoginDevuelveEmpresaRechazoYEntradaInvalida()
+        public void ProgramLoginDevuelveEmpresaRechazoEntradaInvalidaYTextoDelTransporte()
         {
             using (KEd3perf kd = new KEd3perf())
             {
@@ -59,18 +59,7 @@ namespace KEd3perfBD.Tests
                 Assert.Equal(0, kd.ProgramLogin(new object[] { "ana", "clave" }, out datos, out error));
                 Assert.Equal(new object[] { "ana", "BD_ANA" }, (object[])datos);
                 Assert.Throws<COMException>(() => kd.ProgramLogin("ana", out datos, out error));
-            }
-        }
 
-        [Fact]
-        public void ProgramLoginConServidorCaidoDevuelveCeroYElTextoDelTransporte()
-        {
-            using (KEd3perf kd = new KEd3perf())
-            {
-                kd.Set_Appserver("localhost", servidor.Puerto);
-                object datos;
-                string error;
-                Assert.Equal(1, kd.ProgramLogin(new object[] { "", "" }, out datos, out error));
                 servidor.Detener();
                 Assert.Equal(0, kd.ProgramLogin(new object[] { "ana", "clave" }, out datos, out error));
                 Assert.Equal(0, datos);
