@@ -608,9 +608,9 @@ namespace KEd3perfBD
         /// <summary>
         /// The contract requires a session, so a new channel starts a new server session. The login
         /// must be sent again before retrying the call. This method builds a new channel from the
-        /// stored endpoint arguments and replays the stored login. A return of 1 aborts with the
-        /// server's error text; any other value lets the caller retry. The previous channel is
-        /// replaced without being closed here.
+        /// stored endpoint arguments (Set_Appserver aborts the previous one) and replays the stored
+        /// login. A return of 1 aborts with the server's error text; any other value lets the
+        /// caller retry.
         /// </summary>
         void InicializaServer()
         {
@@ -620,14 +620,18 @@ namespace KEd3perfBD
         }
        
         /// <summary>
-        /// Replaces the current channel. The arguments are kept for later reconnects.
+        /// Replaces the current channel and aborts the previous one, so its connection and session
+        /// are released. The arguments are kept for later reconnects.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            ServiceReference.IKEd3perfWCF anterior = com;
            
             com = new ServiceWrapper<IKEd3perfWCF>(valueA,valueB).Channel;
+            if (anterior != null)
+                ((System.ServiceModel.IClientChannel)anterior).Abort();
 
         }
         void OnChannelFaulted(object sender, EventArgs e)
