@@ -359,9 +359,8 @@ namespace KEd3perfBD
             catch (System.ServiceModel.CommunicationException Ex)
             {
                 // Transport failures do not throw here: they return 0 with p_data_out set to 0 and
-                // the exception text in p_txtError. InicializaServer relies on this, because a
-                // failed replayed login does not abort the reconnect unless the service itself
-                // returns 1.
+                // the exception text in p_txtError. InicializaServer checks p_data_out to abort the
+                // reconnect when the replayed login fails this way.
                 p_data_out = 0;
                 p_txtError = Ex.Message;
                 return 0;
@@ -609,13 +608,13 @@ namespace KEd3perfBD
         /// The contract requires a session, so a new channel starts a new server session. The login
         /// must be sent again before retrying the call. This method builds a new channel from the
         /// stored endpoint arguments (Set_Appserver aborts the previous one) and replays the stored
-        /// login. A return of 1 aborts with the server's error text; any other value lets the
-        /// caller retry.
+        /// login. A return of 1, or a transport failure (ProgramLogin returns 0 with p_data_out set
+        /// to 0), aborts with the error text; otherwise the caller retries.
         /// </summary>
         void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
                 throw new COMException(g_Txterror);
         }
        
