@@ -14,7 +14,7 @@ namespace KEd3perfBD
         /// <summary>
         /// Metodo para registrar el servidor
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
 
         /// <summary>
         /// Metodo para Loguear al sistema

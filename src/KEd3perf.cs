@@ -37,7 +37,7 @@ namespace KEd3perfBD
         /// Endpoint arguments from Set_Appserver, kept so a reconnect builds the channel the same
         /// way.
         /// </summary>
-        string g_valueA, g_valueB;
+        string g_servidor, g_puerto;
 
         public KEd3perf()
         {
@@ -613,7 +613,7 @@ namespace KEd3perfBD
         /// </summary>
         void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
                 throw new COMException(g_Txterror);
         }
@@ -622,13 +622,13 @@ namespace KEd3perfBD
         /// Replaces the current channel and aborts the previous one, so its connection and session
         /// are released. The arguments are kept for later reconnects.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
             ServiceReference.IKEd3perfWCF anterior = com;
            
-            com = new ServiceWrapper<IKEd3perfWCF>(valueA,valueB).Channel;
+            com = new ServiceWrapper<IKEd3perfWCF>(pStServidor,pStPuerto).Channel;
             if (anterior != null)
                 ((System.ServiceModel.IClientChannel)anterior).Abort();
 
