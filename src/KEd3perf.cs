@@ -112,8 +112,6 @@ namespace KEd3perfBD
             if (Params is DBNull)
                 Params = "";
 
-            // ---
-
             Object[] NewParams;
 
             // Only an array passes through unchanged. A single value is wrapped because the
@@ -182,10 +180,6 @@ namespace KEd3perfBD
                 NewParams = new Object[1];
                 NewParams[0] = "";
             }
-
-            // ---
-
-            
 
             try
             {
