@@ -116,7 +116,7 @@ namespace KEd3perfBD
 
             // Only an array passes through unchanged. A single value is wrapped because the
             // service expects object[].
-            if (Params is Object[] && !(Params is DBNull))
+            if (Params is Object[])
             {
                 NewParams = (Object[])Params;
             }
