@@ -497,13 +497,10 @@ namespace KEd3perfBD
 
         public int GenerarRMT(Object pDataIN)
         {
-            int Result;
-
             try
             {
                 Object[] _pDataIN = (Object[])pDataIN;
-                Result = com.GenerarRMT(_pDataIN);
-                return Result;
+                return com.GenerarRMT(_pDataIN);
             }
             catch (FaultException ex)
             {
@@ -647,7 +644,7 @@ namespace KEd3perfBD
                 }
                 else
                 {
-                    ((System.ServiceModel.ICommunicationObject)((System.ServiceModel.IClientChannel)com)).Close();
+                    ((System.ServiceModel.IClientChannel)com).Close();
                 }
             }
 
